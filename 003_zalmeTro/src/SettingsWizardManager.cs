@@ -1,0 +1,141 @@
+using System.Windows.Forms;
+using zalmeTro.Core;
+
+namespace zalmeTro
+{
+    /// <summary>
+    /// Runs the setup dialogs one after another, keeping the collected values here until Commit
+    /// writes them to the settings.
+    /// </summary>
+    class SettingsWizardManager
+    {
+        private int _playerLimit;
+        private int _libraryLimit;
+        /// <summary>
+        /// Steps are numbered from 1; the default run covers steps 1 to 4.
+        /// </summary>
+        private int _curStep = 1;
+        private int _maxStep = 4;
+        private string _playerPath = "";
+        private DialogResult _dialogResult;
+
+        internal SettingsWizardManager()
+        {
+        }
+
+        internal SettingsWizardManager(int startStep, int maxStep)
+        {
+            _curStep = startStep;
+            _maxStep = maxStep;
+        }
+
+        internal DialogResult DialogResult
+        {
+            get { return _dialogResult; }
+        }
+
+        internal int PlayerLimit
+        {
+            get { return _playerLimit; }
+            set { _playerLimit = value; }
+        }
+
+        internal int LibraryLimit
+        {
+            get { return _libraryLimit; }
+            set { _libraryLimit = value; }
+        }
+
+        internal string PlayerPath
+        {
+            get { return _playerPath; }
+            set { _playerPath = value; }
+        }
+
+        internal int CurStep
+        {
+            get { return _curStep; }
+        }
+
+        internal int MaxStep
+        {
+            get { return _maxStep; }
+        }
+
+        internal void Start(IWin32Window owner)
+        {
+            Show(_curStep, owner);
+        }
+
+        private void Show(int step, IWin32Window owner)
+        {
+            WizItemBase wizaTwo = null;
+
+            // A step number outside 1 to 4 shows nothing and ends the wizard without saving.
+            switch (step)
+            {
+                case 1:
+                    wizaTwo = new WizPlayerPath(this);
+                    break;
+
+                case 2:
+                    wizaTwo = new WizDlLimit(this);
+                    break;
+
+                case 3:
+                    wizaTwo = new WizFeeds(this);
+                    break;
+
+                case 4:
+                    wizaTwo = new WizAdvancedSettings(this);
+                    break;
+            }
+
+            if (wizaTwo != null)
+            {
+                wizaTwo.ShowDialog(owner);
+                _dialogResult = wizaTwo.DialogResult;
+
+                // OK saves at once, Yes moves to the next step, and Cancel or any other result
+                // stops without saving.
+                switch (wizaTwo.DialogResult)
+                {
+                    case DialogResult.OK:
+                        Commit();
+                        break;
+                    case DialogResult.Yes:
+                        _curStep++;
+                        // Each step is shown from inside the previous one, so the earlier dialog
+                        // is disposed only after every later step has closed.
+                        Show(_curStep, owner);
+                        break;
+                    case DialogResult.Cancel:
+                        break;
+                }
+                wizaTwo.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Marks the wizard as run and saves the settings, so it will not run again at the next
+        /// startup.
+        /// </summary>
+        internal void Commit()
+        {
+            Settings.Instance.PlayerPath = _playerPath;
+            Settings.Instance.CopyLimit = _playerLimit;
+            Settings.Instance.LibraryLimit = _libraryLimit;
+            Settings.Instance.HasRunWizard = true;
+            
+			Settings.Instance.Bitrate = BitRate;
+            Settings.Instance.Resample = Resample;
+            Settings.Instance.Speed = Speed;
+            
+			Settings.Instance.Save();
+        }
+
+        public int BitRate { get; set; }
+        public bool Resample { get; set; }
+        public int Speed { get; set; }
+    }
+}
