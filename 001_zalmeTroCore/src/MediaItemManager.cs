@@ -1,4 +1,5 @@
 using System;
+using quavaRen;
 
 namespace zalmeTro.Core {
     public class MediaItemManager {

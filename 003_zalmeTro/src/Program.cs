@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Forms;
 using zalmeTro.Core;
+using quavaRen;
 
 namespace zalmeTro
 {

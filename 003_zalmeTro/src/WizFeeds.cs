@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using zalmeTro.Core;
 using zalmeTro.Core.Feeds;
 using zalmeTro.Feeds;
+using quavaRen;
 
 namespace zalmeTro
 {

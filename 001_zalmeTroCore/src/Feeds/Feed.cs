@@ -5,9 +5,8 @@ using System.Linq;
 using System.Data;
 using System.Xml;
 using System.Net;
-using AlnoLia.Common.Classes;
-using AlnoLia.Common.Loggers;
 using System.IO;
+using quavaRen;
 using zalmeTro.Core;
 
 namespace zalmeTro.Core.Feeds
