@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using quavaRen;
+using zalmeTro.Core;
 
 // Settings, Log and the forms are process-wide, so the tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +21,60 @@ namespace zalmeTro.Tests
         public static void Use()
         {
             Log.setStaticPort(((IPEndPoint)Receiver.Client.LocalEndPoint).Port);
+        }
+    }
+
+    static class Rows
+    {
+        public static IEnumerable<FeedsDS.FeedsDTRow> FeedRows(this FeedsDS feeds)
+        {
+            return feeds.FeedsDT.Rows.Cast<FeedsDS.FeedsDTRow>();
+        }
+
+        public static IEnumerable<FeedsDS.MediaItemDTRow> MediaItemRows(this FeedsDS feeds)
+        {
+            return feeds.MediaItemDT.Rows.Cast<FeedsDS.MediaItemDTRow>();
+        }
+    }
+
+    /// <summary>A fresh data folder for each test, read by a fresh Settings.</summary>
+    public abstract class AppFolderTest : IDisposable
+    {
+        protected readonly string Folder = Path.Combine(Path.GetTempPath(), "zalmeTroTest" + Guid.NewGuid().ToString("N"));
+
+        protected AppFolderTest()
+        {
+            LogSink.Use();
+            Directory.CreateDirectory(Folder);
+            Settings.SessionAppFolder = Folder;
+            Settings.Instance = null;
+            MediaItemManager.Instance = null;
+        }
+
+        /// <summary>An RSS file in the data folder with the given items.</summary>
+        protected string RssFile(string name, params string[] items)
+        {
+            string path = Path.Combine(Folder, name + ".xml");
+            File.WriteAllText(path, "<rss version=\"2.0\" xmlns:media=\"http://search.yahoo.com/mrss/\"><channel><title>" + name
+                + "</title>" + string.Join("", items) + "</channel></rss>");
+            return path;
+        }
+
+        protected static string Item(string title, DateTime published, string url, bool enclosure = true)
+        {
+            string media = enclosure
+                ? "<enclosure url=\"" + url + "\" type=\"audio/mpeg\" length=\"1000\" />"
+                : "<media:content url=\"" + url + "\" type=\"audio/mpeg\" fileSize=\"1000\" />";
+            return "<item><title>" + title + "</title><description>About " + title + "</description><link>http://example.invalid/"
+                + title + "</link><pubDate>" + published.ToUniversalTime().ToString("r") + "</pubDate>" + media + "</item>";
+        }
+
+        public virtual void Dispose()
+        {
+            Settings.Instance = null;
+            MediaItemManager.Instance = null;
+            Settings.SessionAppFolder = null;
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
         }
     }
 
