@@ -9,8 +9,8 @@ namespace zalmeTro
     /// </summary>
     class SettingsWizardManager
     {
-        private int _playerLimit;
-        private int _libraryLimit;
+        private int _playerLimit = Settings.Instance.CopyLimit;
+        private int _libraryLimit = Settings.Instance.LibraryLimit;
         /// <summary>
         /// Steps are numbered from 1; the default run covers steps 1 to 4.
         /// </summary>
@@ -136,6 +136,6 @@ namespace zalmeTro
 
         public int BitRate { get; set; }
         public bool Resample { get; set; }
-        public int Speed { get; set; }
+        public int Speed { get; set; } = Settings.Instance.Speed;
     }
 }

@@ -192,6 +192,7 @@ namespace zalmeTro
             this.grdFeeds.Name = "grdFeeds";
             this.grdFeeds.RowHeadersVisible = false;
             this.grdFeeds.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
+            this.grdFeeds.SelectionChanged += new System.EventHandler(this.LstFeedsSelectedIndexChanged);
             // 
             // nameDataGridViewTextBoxColumn
             // 

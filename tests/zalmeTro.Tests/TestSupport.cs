@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using quavaRen;
 using zalmeTro.Core;
 
@@ -71,10 +72,61 @@ namespace zalmeTro.Tests
 
         public virtual void Dispose()
         {
+            User.Stop();
             Settings.Instance = null;
             MediaItemManager.Instance = null;
             Settings.SessionAppFolder = null;
             if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+        }
+    }
+
+    /// <summary>
+    /// Answers the windows that open, as a user would: each step acts on the next window that shows.
+    /// </summary>
+    static class User
+    {
+        static EventHandler _idle;
+
+        /// <summary>Windows already showing are left alone; a window is answered again only after another one.</summary>
+        public static void Answers(params Action<Form>[] steps)
+        {
+            Stop();
+            var queue = new Queue<Action<Form>>(steps);
+            var showing = Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList();
+            Form answered = null;
+            _idle = (sender, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != answered && !showing.Contains(f));
+                if (form == null) return;
+                answered = form;
+                Action<Form> step = queue.Dequeue();
+                if (queue.Count == 0) Stop();
+                step(form);
+            };
+            Application.Idle += _idle;
+        }
+
+        public static void Stop()
+        {
+            Application.Idle -= _idle;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>Clicks the button with this name, or this text (a message box's).</summary>
+        public static Action<Form> Click(string button)
+        {
+            return form => Press(form, button);
+        }
+
+        public static void Press(Form form, string button)
+        {
+            Control[] named = form.Controls.Find(button, true);
+            Button found = named.Length > 0 ? (Button)named[0] : form.Controls.OfType<Button>().First(b => b.Text == button);
+            found.PerformClick();
         }
     }
 
