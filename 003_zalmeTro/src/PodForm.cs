@@ -49,12 +49,14 @@ namespace zalmeTro
             Updater updater = new Updater(settings.ManifestURL, settings.LastManifestCheck, GuiStrings.Culture.Name);
             updater.UpdaterLog += Log.Msg;
             updater.NewManifestUrl += url => { settings.ManifestURL = url; settings.Save(); };
-            updater.CheckUpdates(false);
+            // The date is saved before the check's thread starts, as that thread saves a new manifest
+            // address: two saves at once fail on user.config (a sharing violation).
             if (settings.LastManifestCheck.AddDays(8) < DateTime.Today)
             {
                 settings.LastManifestCheck = DateTime.Today;
                 settings.Save();
             }
+            updater.CheckUpdates(false);
         }
 
         private void ShowMediaItems()
