@@ -75,22 +75,30 @@ namespace zalmeTro.Core
 				
 				_fromStream = File.OpenRead(_fromName);
 				
-				if(File.Exists(_toName))
+				try
 				{
-					if(_overwrite)
+					if(File.Exists(_toName))
 					{
-						File.Delete(_toName);
+						if(_overwrite)
+						{
+							File.Delete(_toName);
+						}
+						else
+						{
+							// The source is already open here; it is closed again below, and no
+							// copy takes place.
+							throw new ApplicationException(_toName 
+								+ " may not be overwritten.");
+						}
 					}
-					else
-					{
-						// This is thrown after the source is already open, so that source stream
-						// is left open and no copy takes place.
-						throw new ApplicationException(_toName 
-							+ " may not be overwritten.");
-					}
-				}
 
-				_toStream = File.Create(_toName);
+					_toStream = File.Create(_toName);
+				}
+				catch
+				{
+					_fromStream.Dispose();
+					throw;
+				}
 			}
 		}
 
@@ -120,6 +128,8 @@ namespace zalmeTro.Core
 		/// from returning until done copying</param>
 		public void Copy(bool block)
 		{
+			// a stop request ends only the copy that it was made for
+			_forceEnd = false;
 			// first create the streams
 			CreateStreams();
 			
@@ -150,34 +160,41 @@ namespace zalmeTro.Core
 			// destination file
 			int befC = 1;
 			long trans_size = 0;
-			long totalsize = _fromStream.Length;
-			while(befC > 0)
+			try
 			{
-				// Read returns 0 only at end of stream, which ends the loop; a shorter read still
-				// writes just befC bytes.
-				befC = _fromStream.Read(buffer, 0, bufsize);
-				trans_size += befC;
-				_toStream.Write(buffer, 0, befC);
-
-				if(Progress != null)
+				// A stream that cannot seek has no Length; its copy then counts as done after each
+				// chunk.
+				long totalsize = _fromStream.CanSeek ? _fromStream.Length : 0;
+				while(befC > 0)
 				{
-					if(totalsize == 0)	// avoid divide by zero
-						Progress(100);
-					else
-						Progress((int)((trans_size * 100) / totalsize));
-				}
-				// Checked after each chunk, so a stop request still lets the current 256 KB chunk
-				// be written, and the streams are still disposed and Done still fires.
-				if(_forceEnd)
-					break;
-			}
+					// Read returns 0 only at end of stream, which ends the loop; a shorter read still
+					// writes just befC bytes.
+					befC = _fromStream.Read(buffer, 0, bufsize);
+					trans_size += befC;
+					_toStream.Write(buffer, 0, befC);
 
-			// make sure we are done and all bytes are flushed to the
-			// destination file
-			if(_disposeStreams)
+					if(Progress != null)
+					{
+						if(totalsize == 0)	// avoid divide by zero
+							Progress(100);
+						else
+							Progress((int)((trans_size * 100) / totalsize));
+					}
+					// Checked after each chunk, so a stop request still lets the current 256 KB chunk
+					// be written, and the streams are still disposed and Done still fires.
+					if(_forceEnd)
+						break;
+				}
+			}
+			finally
 			{
-				_fromStream.Dispose();
-				_toStream.Dispose();
+				// make sure we are done and all bytes are flushed to the
+				// destination file
+				if(_disposeStreams)
+				{
+					_fromStream.Dispose();
+					_toStream.Dispose();
+				}
 			}
 
 			// notify the user if necessary

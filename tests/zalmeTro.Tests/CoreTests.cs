@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Threading;
 using zalmeTro.Core;
@@ -57,6 +58,9 @@ namespace zalmeTro.Tests
             Assert.Equal(rows["media.mp3"].RssPublishDate, feedRow.LastFetchDate);
 
             Feed.GetFeed(url).SaveMediaItems();
+            Assert.Equal(3, Settings.Instance.Feeds.MediaItemDT.Rows.Count);
+
+            Feed.GetFeed(RssFile("Unstored", Item("lone", now, "http://h/lone.mp3"))).SaveMediaItems();
             Assert.Equal(3, Settings.Instance.Feeds.MediaItemDT.Rows.Count);
         }
 
@@ -182,12 +186,27 @@ namespace zalmeTro.Tests
             var copy = new AsyncCopy(source, target, false);
             var finished = new ManualResetEvent(false);
             int thread = 0;
-            copy.Progress += p => { thread = Thread.CurrentThread.ManagedThreadId; copy.ForceEnd(); };
+            bool stop = true;
+            copy.Progress += p => { thread = Thread.CurrentThread.ManagedThreadId; if (stop) copy.ForceEnd(); };
             copy.Done += () => finished.Set();
             copy.Copy(false);
             Assert.True(finished.WaitOne(10000));
             Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, thread);
             Assert.Equal(262144, target.Length);
+
+            stop = false;
+            copy.Copy(true);
+            Assert.Equal(3 * 262144, target.Length);
+
+            var packed = new MemoryStream();
+            using (var zip = new GZipStream(packed, CompressionMode.Compress, true)) zip.Write(source.ToArray(), 0, 3 * 262144);
+            var unpacked = new MemoryStream();
+            new AsyncCopy(new GZipStream(new MemoryStream(packed.ToArray()), CompressionMode.Decompress), unpacked, false).Copy(true);
+            Assert.Equal(source.ToArray(), unpacked.ToArray());
+
+            source = new MemoryStream(new byte[1000]);
+            Assert.Throws<NotSupportedException>(() => new AsyncCopy(source, new MemoryStream(new byte[10]), true).Copy(true));
+            Assert.False(source.CanRead);
         }
     }
 }

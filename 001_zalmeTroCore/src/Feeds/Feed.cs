@@ -334,8 +334,9 @@ namespace zalmeTro.Core.Feeds
                 }
             }
             
-            // The last fetch date only ever moves forward, to the newest publish date seen in this
-            // run.
+            // A feed with no stored row has no last fetch date to move. The last fetch date only
+            // ever moves forward, to the newest publish date seen in this run.
+            if (_feedRow == null) { return; }
             if (_feedRow.LastFetchDate < mostRecentDate) { _feedRow.LastFetchDate = mostRecentDate; }
             _feedRow.AcceptChanges();
         }
