@@ -27,12 +27,12 @@ namespace quavaRen
         
         /// <summary>
         /// An exact locale match wins immediately; otherwise the entry named "default" is returned,
-        /// and an empty string if neither exists.
+        /// and an empty string if neither exists or the manifest has no such elements.
         /// </summary>
         private string getLocalizedUrl(string localeName, LocalizedUrl[] urls)
         {
             string defaultUrl = "";
-            foreach (LocalizedUrl url in urls)
+            foreach (LocalizedUrl url in urls ?? new LocalizedUrl[0])
             {
                 // Checked before the exact match so a later default entry is still remembered
                 // while scanning.

@@ -52,6 +52,9 @@ namespace zalmeTro.Tests
                 Assert.True(HasUpdate(newer));
                 Assert.Null(newUrl);
 
+                web.Files["/m.xml"] = Encoding.UTF8.GetBytes("<ManifestData><AV>" + int.MaxValue + "</AV></ManifestData>");
+                Assert.True(HasUpdate(new Updater(web.Url + "m.xml", DateTime.Today, "sv-SE")));
+
                 web.Files["/m.xml"] = Encoding.UTF8.GetBytes("<ManifestData><AV>");
                 Assert.False(HasUpdate(new Updater(web.Url + "m.xml", DateTime.Today, "sv-SE")));
             }
