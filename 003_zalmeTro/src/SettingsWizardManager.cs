@@ -134,8 +134,8 @@ namespace zalmeTro
 			Settings.Instance.Save();
         }
 
-        public int BitRate { get; set; }
-        public bool Resample { get; set; }
+        public int BitRate { get; set; } = Settings.Instance.Bitrate;
+        public bool Resample { get; set; } = Settings.Instance.Resample;
         public int Speed { get; set; } = Settings.Instance.Speed;
     }
 }

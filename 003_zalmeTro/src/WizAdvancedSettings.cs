@@ -31,7 +31,8 @@ namespace zalmeTro
         /// <summary>
         /// Zero in the stored settings means unset. Speed must lie within 50 to 200, or assigning
         /// udSpeed.Value throws. Each assignment that changes a control fires its handler below,
-        /// which copies the value into _swm.
+        /// which copies the value into _swm; a control left as it was keeps the stored value that
+        /// _swm starts with.
         /// </summary>
         private void WizAdvancedSettings_Load(object sender, EventArgs e)
         {
@@ -47,10 +48,12 @@ namespace zalmeTro
             openFileDialog1.ShowDialog();
         }
 
-        private void cboBitRate_SelectedIndexChanged(object sender, EventArgs e)
+        private void cboBitRate_TextChanged(object sender, EventArgs e)
         {
-            // Bitrate entries must be whole-number text, or int.Parse throws.
-            _swm.BitRate = int.Parse(cboBitRate.Text);
+            // Picked or typed, whole-number text is taken; other text, such as an empty box while
+            // typing, leaves the last bitrate.
+            int bitRate;
+            if (int.TryParse(cboBitRate.Text, out bitRate)) { _swm.BitRate = bitRate; }
         }
 
         private void chkResample_CheckedChanged(object sender, EventArgs e)
@@ -112,7 +115,7 @@ namespace zalmeTro
                 resources.GetString("cboBitRate.Items3")});
             resources.ApplyResources(this.cboBitRate, "cboBitRate");
             this.cboBitRate.Name = "cboBitRate";
-            this.cboBitRate.SelectedIndexChanged += new EventHandler(this.cboBitRate_SelectedIndexChanged);
+            this.cboBitRate.TextChanged += new EventHandler(this.cboBitRate_TextChanged);
             // 
             // label2
             // 

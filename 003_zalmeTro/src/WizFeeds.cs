@@ -51,8 +51,10 @@ namespace zalmeTro
 			this.Cursor = Cursors.WaitCursor;
 			try
 			{
-				ConfirmNewFeed dlg = new ConfirmNewFeed(txtUrl.Text);
-				dlg.ShowDialog(this);
+				using (ConfirmNewFeed dlg = new ConfirmNewFeed(txtUrl.Text))
+				{
+					dlg.ShowDialog(this);
+				}
 				txtUrl.Text = "";
 			}
 			catch (Exception ex)

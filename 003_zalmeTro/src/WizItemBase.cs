@@ -54,15 +54,15 @@ namespace zalmeTro
 
         private void WizItemBase_Paint(object sender, PaintEventArgs e)
         {
-            Graphics g = CreateGraphics();
+            Graphics g = e.Graphics;
 
             // Two one-pixel lines, dark above light, form an etched separator just above the
             // button row, inset 5 pixels from each side.
             int y = flowLayoutPanel1.Top - 1;
-            g.DrawLine(new Pen(Color.FromKnownColor(KnownColor.ControlLightLight)), 5, y, ClientRectangle.Right - 5, y);
+            g.DrawLine(SystemPens.ControlLightLight, 5, y, ClientRectangle.Right - 5, y);
 
             y = flowLayoutPanel1.Top - 2;
-            g.DrawLine(new Pen(Color.FromKnownColor(KnownColor.ControlDark)), 5, y, ClientRectangle.Right - 5, y);
+            g.DrawLine(SystemPens.ControlDark, 5, y, ClientRectangle.Right - 5, y);
         }
 
         private void WizItemBaseResize(object sender, EventArgs e)

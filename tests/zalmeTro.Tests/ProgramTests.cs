@@ -169,6 +169,7 @@ namespace zalmeTro.Tests
             stored.CopyLimit = 500;
             stored.LibraryLimit = 5000;
             stored.Bitrate = 192;
+            stored.Resample = true;
             stored.Speed = 150;
             using (var main = new PodForm())
             {
@@ -183,6 +184,19 @@ namespace zalmeTro.Tests
             Assert.Equal(5000, saved.LibraryLimit);
             Assert.Equal(192, saved.Bitrate);
             Assert.Equal(150, saved.Speed);
+
+            // OK on a page before the last keeps the stored bitrate, resample and speed.
+            Answers(Click("btnOK"));
+            new SettingsWizardManager(3, 3).Start(null);
+            Settings.Instance = null;
+            Assert.Equal(192, Settings.Instance.Bitrate);
+            Assert.True(Settings.Instance.Resample);
+            Assert.Equal(150, Settings.Instance.Speed);
+
+            Answers(form => { Find<ComboBox>(form, "cboBitRate").Text = "160"; Press(form, "btnOK"); });
+            new SettingsWizardManager(4, 4).Start(null);
+            Settings.Instance = null;
+            Assert.Equal(160, Settings.Instance.Bitrate);
         }
 
         [Fact]
