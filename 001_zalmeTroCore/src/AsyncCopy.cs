@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using quavaRen;
 
 namespace zalmeTro.Core
 {
@@ -139,7 +140,9 @@ namespace zalmeTro.Core
 				return;
 			}
 
-			ThreadStart ts = new ThreadStart(DoCopy);
+			// No caller is there to catch a failure on this thread, so it is logged, and Done does
+			// not fire.
+			ThreadStart ts = delegate { try { DoCopy(); } catch (Exception ex) { Log.Msg(ex.ToString()); } };
 			Thread t = new Thread(ts);
 			// When not blocking, Progress and Done are raised on this new thread rather than on
 			// the caller's.

@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using quavaRen;
 using zalmeTro.Core;
 using zalmeTro.Core.Feeds;
 using Xunit;
@@ -207,6 +211,19 @@ namespace zalmeTro.Tests
             source = new MemoryStream(new byte[1000]);
             Assert.Throws<NotSupportedException>(() => new AsyncCopy(source, new MemoryStream(new byte[10]), true).Copy(true));
             Assert.False(source.CanRead);
+
+            // On its own thread, a failing copy closes its streams and logs the failure.
+            using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                receiver.Client.ReceiveTimeout = 10000;
+                Log.setStaticPort(((IPEndPoint)receiver.Client.LocalEndPoint).Port);
+                source = new MemoryStream(new byte[1000]);
+                new AsyncCopy(source, new MemoryStream(new byte[10]), true).Copy(false);
+                IPEndPoint from = null;
+                while (!Encoding.Unicode.GetString(receiver.Receive(ref from)).Contains("NotSupportedException")) { }
+                Assert.False(source.CanRead);
+                LogSink.Use();
+            }
         }
     }
 }
