@@ -69,36 +69,36 @@ namespace zalmeTro
 
         private void Show(int step, IWin32Window owner)
         {
-            WizItemBase wizaTwo = null;
+            WizItemBase wizItem = null;
 
             // A step number outside 1 to 4 shows nothing and ends the wizard without saving.
             switch (step)
             {
                 case 1:
-                    wizaTwo = new WizPlayerPath(this);
+                    wizItem = new WizPlayerPath(this);
                     break;
 
                 case 2:
-                    wizaTwo = new WizDlLimit(this);
+                    wizItem = new WizDlLimit(this);
                     break;
 
                 case 3:
-                    wizaTwo = new WizFeeds(this);
+                    wizItem = new WizFeeds(this);
                     break;
 
                 case 4:
-                    wizaTwo = new WizAdvancedSettings(this);
+                    wizItem = new WizAdvancedSettings(this);
                     break;
             }
 
-            if (wizaTwo != null)
+            if (wizItem != null)
             {
-                wizaTwo.ShowDialog(owner);
-                _dialogResult = wizaTwo.DialogResult;
+                wizItem.ShowDialog(owner);
+                _dialogResult = wizItem.DialogResult;
 
                 // OK saves at once, Yes moves to the next step, and Cancel or any other result
                 // stops without saving.
-                switch (wizaTwo.DialogResult)
+                switch (wizItem.DialogResult)
                 {
                     case DialogResult.OK:
                         Commit();
@@ -112,7 +112,7 @@ namespace zalmeTro
                     case DialogResult.Cancel:
                         break;
                 }
-                wizaTwo.Dispose();
+                wizItem.Dispose();
             }
         }
 

@@ -25,7 +25,7 @@ namespace zalmeTro
         private BindingSource feedsDTDataTableBindingSource;
         private DataGridViewTextBoxColumn feedOrderDataGridViewTextBoxColumn;
         
-		internal WizFeeds(SettingsWizardManager svm):base(svm)
+		internal WizFeeds(SettingsWizardManager swm):base(swm)
 		{
 			InitializeComponent();
 			label1.Text = GuiStrings.FeedManager_ToAdd;
@@ -70,7 +70,7 @@ namespace zalmeTro
 			btnAdd.Enabled = txtUrl.Text != "";
 		}
 
-		private void LstFeedsSelectedIndexChanged(object sender, EventArgs e)
+		private void GrdFeedsSelectionChanged(object sender, EventArgs e)
 		{
 			btnDelete.Enabled = true;
 		}
@@ -194,7 +194,7 @@ namespace zalmeTro
             this.grdFeeds.Name = "grdFeeds";
             this.grdFeeds.RowHeadersVisible = false;
             this.grdFeeds.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
-            this.grdFeeds.SelectionChanged += new System.EventHandler(this.LstFeedsSelectedIndexChanged);
+            this.grdFeeds.SelectionChanged += new System.EventHandler(this.GrdFeedsSelectionChanged);
             // 
             // nameDataGridViewTextBoxColumn
             // 

@@ -161,20 +161,20 @@ namespace zalmeTro.Core
 			// read the buffer from the source stream into
 			// our buffer, and then write our buffer to the
 			// destination file
-			int befC = 1;
+			int bytesRead = 1;
 			long trans_size = 0;
 			try
 			{
 				// A stream that cannot seek has no Length; its copy then counts as done after each
 				// chunk.
 				long totalsize = _fromStream.CanSeek ? _fromStream.Length : 0;
-				while(befC > 0)
+				while(bytesRead > 0)
 				{
 					// Read returns 0 only at end of stream, which ends the loop; a shorter read still
-					// writes just befC bytes.
-					befC = _fromStream.Read(buffer, 0, bufsize);
-					trans_size += befC;
-					_toStream.Write(buffer, 0, befC);
+					// writes just bytesRead bytes.
+					bytesRead = _fromStream.Read(buffer, 0, bufsize);
+					trans_size += bytesRead;
+					_toStream.Write(buffer, 0, bytesRead);
 
 					if(Progress != null)
 					{
