@@ -82,11 +82,10 @@ namespace zalmeTro
             Application.Run(new PodForm());
         }
 
-        static bool CmdSetRoot(string a)
+        static bool CmdSetRoot(string arg)
         {
             // Every "-root:" occurrence is removed, so "-root:C:\data" gives "C:\data".
-            var path = a.Replace("-root:", "");
-            Settings.SessionAppFolder = path;
+            Settings.SessionAppFolder = arg.Replace("-root:", "");
             return true;
         }
 

@@ -37,7 +37,7 @@ namespace zalmeTro
         private void WizAdvancedSettings_Load(object sender, EventArgs e)
         {
             // default to 128kbps if not set
-            cboBitRate.Text = (Settings.Instance.Bitrate.ToString() == "0") ? "128" : Settings.Instance.Bitrate.ToString();
+            cboBitRate.Text = (Settings.Instance.Bitrate == 0) ? "128" : Settings.Instance.Bitrate.ToString();
             // default to 100% if not set
             udSpeed.Value = (Settings.Instance.Speed == 0) ? 100 : Settings.Instance.Speed;
             chkResample.Checked = Settings.Instance.Resample;

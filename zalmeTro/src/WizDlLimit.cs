@@ -19,7 +19,7 @@ namespace zalmeTro
         private Label lblLibraryFreeSpace;
 		private DirectoryOperations Directory = DirectoryOperations.Instance;
 
-		internal WizDlLimit(SettingsWizardManager svm) : base(svm) 
+		internal WizDlLimit(SettingsWizardManager swm) : base(swm) 
 		{
 			InitializeComponent();
 
@@ -32,10 +32,10 @@ namespace zalmeTro
 			const string MbUsableMsg = "There is currently {0:### ### ### ###} MB to use.";
 
 			// Converts bytes to whole megabytes, truncated: 5,368,709,120 bytes gives 5120 MB.
-			Int64 currentFreeSpaceMb = (Int64)Directory.FreeSpace(Settings.Instance.LibraryPath) / 1024 / 1024; 
+			Int64 currentFreeSpaceMb = Directory.FreeSpace(Settings.Instance.LibraryPath) / 1024 / 1024; 
 			lblLibraryFreeSpace.Text = string.Format(System.Globalization.NumberFormatInfo.CurrentInfo, MbUsableMsg, currentFreeSpaceMb ); 
 
-			currentFreeSpaceMb = (Int64)Directory.FreeSpace(Settings.Instance.PlayerPath) / 1024 / 1024; 
+			currentFreeSpaceMb = Directory.FreeSpace(Settings.Instance.PlayerPath) / 1024 / 1024; 
 			lblPlayerFreeSpace.Text = string.Format(System.Globalization.NumberFormatInfo.CurrentInfo, MbUsableMsg, currentFreeSpaceMb ); 
 
 			// Zero means no limit and is shown as the maximum, 4000. Setting Value fires

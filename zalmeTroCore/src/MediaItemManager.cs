@@ -33,7 +33,7 @@ namespace zalmeTro.Core {
             if (rows.Length > 0) {
                 // Duplicates are only logged, and the first match is returned.
                 if (rows.Length > 1) {
-                    Log.Msg("There are " + rows.Length.ToString() + " media items with the same file name:" + @fileName);
+                    Log.Msg("There are " + rows.Length.ToString() + " media items with the same file name:" + fileName);
                 }
                 return rows[0];
             }
